@@ -127,6 +127,7 @@ namespace NetworkIPTool
                 DefaultCellStyle = new DataGridViewCellStyle 
                 { 
                     Font = new Font("Microsoft YaHei UI", 9F),
+                    ForeColor = Color.Black,
                     SelectionBackColor = Color.FromArgb(200, 220, 240),
                     SelectionForeColor = Color.Black
                 }
@@ -225,10 +226,13 @@ namespace NetworkIPTool
                 config.Adapters.Add(ap);
             }
 
+            // Filling the grid is no edit: Mono raises CellValueChanged on Rows.Add.
+            dgvProfiles.CellValueChanged -= DgvProfiles_CellValueChanged;
             foreach (var p in ap.Profiles)
             {
                 dgvProfiles.Rows.Add(p.ProfileName, p.IP, p.SubnetMask, p.Gateway, p.DNS1, p.DNS2);
             }
+            dgvProfiles.CellValueChanged += DgvProfiles_CellValueChanged;
         }
 
         private void DgvProfiles_CellClick(object sender, DataGridViewCellEventArgs e)
