@@ -67,7 +67,7 @@ namespace NetworkIPTool.Tests
             Grid.Rows[0].Cells["IP"].Value = "192.0.2.60";
             Answer(Rename("有线"));
             Click("重命名适配器");
-            Assert.Equal("有线", AdapterLine("有线")[0]);
+            Assert.Equal("PCIe Gigabit Ethernet Controller", AdapterLine("有线")[1]);
             Assert.Equal("192.0.2.60", SavedConfig().Adapters.Single(a => a.AdapterName == "有线").Profiles[0].IP);
             Assert.Equal("有线 [已连接]", Adapters.Items[0]);
             Assert.Equal("192.0.2.60", Grid.Rows[0].Cells["IP"].Value);
