@@ -550,10 +550,10 @@ namespace NetworkIPTool
             try
             {
                 if (!IsSafeName(adapterName)) return false;
-                // Neither result is checked, so this returns true whenever no exception is thrown.
-                RunNetsh("interface ip set address name=\"" + adapterName + "\" dhcp");
-                RunNetsh("interface ip set dns name=\"" + adapterName + "\" dhcp");
-                return true;
+                // Both commands run, and the result is true only when both succeed.
+                bool ok = RunNetsh("interface ip set address name=\"" + adapterName + "\" dhcp");
+                ok &= RunNetsh("interface ip set dns name=\"" + adapterName + "\" dhcp");
+                return ok;
             }
             catch { return false; }
         }

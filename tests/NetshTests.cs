@@ -59,6 +59,12 @@ namespace NetworkIPTool.Tests
             Assert.All(AdapterLine("以太网").Skip(3), Assert.Empty);
             Assert.Equal("✓ 已恢复 DHCP", Status);
             Assert.Equal("当前 IP: (未设置)", CurrentIP);
+
+            // The adapter is gone by the time DHCP is restored: netsh refuses both commands.
+            File.WriteAllLines(AdaptersFile, File.ReadAllLines(AdaptersFile).Where(l => !l.StartsWith("以太网")));
+            Answer(Press(DialogResult.Yes), Press(DialogResult.OK));
+            Click("恢复 DHCP");
+            Assert.Equal("✗ 恢复 DHCP 失败", Status);
         }
 
         [Fact]
