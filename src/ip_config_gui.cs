@@ -429,15 +429,20 @@ namespace NetworkIPTool
             {
                 try
                 {
-                    // If the file cannot be read, the program silently starts with an empty
-                    // config, and the next save replaces the unreadable file.
                     var serializer = new XmlSerializer(typeof(AppConfig));
                     using (var fs = new FileStream(configPath, FileMode.Open))
                     {
                         config = (AppConfig)serializer.Deserialize(fs);
                     }
                 }
-                catch { config = new AppConfig(); }
+                catch (Exception ex)
+                {
+                    // The next save replaces the unreadable file, so a copy of it is kept first.
+                    string message = "读取配置失败: " + ex.Message;
+                    try { File.Copy(configPath, configPath + ".bak", true); message += "\n原文件已备份为 ip_config.xml.bak"; } catch { }
+                    MessageBox.Show(message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    config = new AppConfig();
+                }
             }
             else { config = new AppConfig(); SaveConfig(); }
         }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -23,6 +24,14 @@ namespace NetworkIPTool.Tests
             Assert.Equal("", Column("IP")[0]);
             Adapters.SelectedIndex = 1;
             Assert.Equal("192.0.2.20", Column("IP")[0]);
+
+            // A damaged file is reported and kept, since the next save replaces it.
+            string damaged = File.ReadAllText(ConfigFile).Substring(0, 300);
+            File.WriteAllText(ConfigFile, damaged);
+            Answer(Press(DialogResult.OK));
+            Start();
+            Assert.Equal(new[] { "错误" }, Answered);
+            Assert.Equal(damaged, File.ReadAllText(ConfigFile + ".bak"));
         }
 
         [Fact]
