@@ -346,7 +346,7 @@ namespace NetworkIPTool
         private void BtnSave_Click(object sender, EventArgs e)
         {
             SaveCurrentConfig();
-            SaveConfig();
+            if (!SaveConfig()) return;
             SetStatus("✓ 配置已保存到 ip_config.xml");
             MessageBox.Show("配置已保存！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
@@ -447,7 +447,7 @@ namespace NetworkIPTool
             else { config = new AppConfig(); SaveConfig(); }
         }
 
-        private void SaveConfig()
+        private bool SaveConfig()
         {
             try
             {
@@ -458,10 +458,12 @@ namespace NetworkIPTool
                 {
                     serializer.Serialize(fs, config);
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show("保存配置失败: " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
         }
 
@@ -536,14 +538,13 @@ namespace NetworkIPTool
                     // "set dns ... static" replaces the whole DNS list, so it must run before the
                     // "add" for the second server, or it would wipe that server out.
                     string dnsArgs = $"interface ip set dns name=\"{adapterName}\" static {dns1} primary";
-                    // The exit codes of the DNS commands are ignored. Once the address is set, the
-                    // method reports success even if a DNS command fails.
-                    RunNetsh(dnsArgs);
+                    // A failed DNS command fails the apply, although the address stays set.
+                    if (!RunNetsh(dnsArgs)) return false;
                 }
                 if (!string.IsNullOrEmpty(dns2))
                 {
                     string dnsArgs2 = $"interface ip add dns name=\"{adapterName}\" {dns2} index=2";
-                    RunNetsh(dnsArgs2);
+                    if (!RunNetsh(dnsArgs2)) return false;
                 }
                 return true;
             }
